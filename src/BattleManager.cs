@@ -338,6 +338,8 @@ public class BattleManager : MonoSingleton<BattleManager>
         NextScene(Singleton2<GameData>.Instance.PlayerInfo.Level);
         MoveCamera(new Vector3(0, 3, Camera.main.transform.position.z), true);
         ContinueGame();
+        // The held ball went back to the pool with the others, so a new one waits, as in StartGame.
+        CreateCube(nextLevel = GetLevel());
     }
 
     public void CleanGlobule()

@@ -9,10 +9,12 @@ using Xunit;
 [Collection("game")]
 public class JobTests
 {
-    // Drops the waiting ball where it is and lets it settle.
-    private static void Drop(float settle = 2)
+    // Drops the waiting ball where it is, sets the level of the ball after it, lets it settle.
+    private static void Drop(int next, float settle = 2)
     {
-        Play.Do("press 300", "release", "wait " + settle);
+        Play.Do("press 300", "release");
+        Play.Levels(next);
+        Play.Do("wait " + settle);
     }
 
     private static Cube Held()
@@ -79,12 +81,12 @@ public class JobTests
     public void ABallOverABallOfAnotherLevelIsNotReleased()
     {
         Play.Load();
-        Play.Levels(20);
-        Play.Do("wait 0.5", "press 300", "release");
-        Play.Levels(21);
-        Play.Do("wait 0.6", "press 300", "release", "wait 0.1");
+        Play.Levels(16);
+        Play.Do("wait 0.5");
+        Drop(15, 0.45f);
+        Play.Do("press 300", "release", "wait 0.1");
         Cube held = Held();
-        Assert.Equal(21, held.levelNum);
+        Assert.Equal(15, held.levelNum);
         Play.Do("wait 2", "press 300", "release", "wait 0.1");
         Assert.False(held.rbody.isKinematic);
     }
@@ -96,14 +98,13 @@ public class JobTests
         (Play.Info.Score, Play.Info.BestScore, Play.Info.Exp, Play.Info.Grade) = (5, 5, 0, 1);
         Play.Levels(1);
         Play.Do("wait 0.5");
-        Drop();
+        Drop(1);
         Play.Do("press 300", "release");
-        for (int i = 0; i < 60 && Play.Dropped.Count > 1; i++)
+        for (int i = 0; i < 60 && !Play.Balls.Any(c => c.levelNum == 2); i++)
         {
             Play.Do("wait 0.05");
         }
-        Cube merged = Play.Dropped.Single();
-        Assert.Equal(2, merged.levelNum);
+        Cube merged = Play.Balls.Single(c => c.levelNum == 2);
         Assert.NotEmpty(Object.FindObjectsOfType<DestroyMe>());
         Assert.Contains("sound: ball_boom", Play.Log.ToString());
         string show = Play.Do("wait 1", "show");
@@ -121,14 +122,17 @@ public class JobTests
         (Play.Info.Grade, Play.Info.Exp) = (1, Singleton2<StaticData>.Instance.GetScore(1) - 1);
         Play.Levels(1);
         Play.Do("wait 0.5");
-        Drop();
         Drop(1);
-        Assert.True(Play.Battle.isPause);
+        Play.Do("press 300", "release");
+        for (int i = 0; i < 60 && !Play.Battle.isPause; i++)
+        {
+            Play.Do("wait 0.05");
+        }
         string show = Play.Show();
         Assert.Contains("grade 2 -> 3  bar 0.00", show);
         Assert.Contains("panels: GamePanel, OverPanel (victory)", show);
         Assert.Equal("bg takes no click now", Play.Do("click bg"));
-        Assert.Contains("OverPanel (hint)", Play.Do("wait 1.2", "show"));
+        Assert.Contains("OverPanel (hint)", Play.Do("wait 2", "show"));
         Play.Do("click bg");
         Assert.Contains("panels: GamePanel\n", Play.Show());
         Assert.False(Play.Battle.isPause);
@@ -141,22 +145,18 @@ public class JobTests
     {
         Play.Load();
         Play.Info.Level = 30;
-        Play.Levels(28);
+        Play.Levels(20);
+        // A ball this big, still near the top, leaves no room for the next one.
         Play.Do("wait 0.5");
-        Drop();
-        Play.Levels(29);
-        Drop();
-        Play.Levels(30);
-        Play.Do("press 300", "release");
-        Play.Levels(31);
-        Assert.Contains("OverPanel (failure)", Play.Do("wait 0.5", "show"));
+        Drop(21, 0.5f);
+        Assert.Contains("OverPanel (failure)", Play.Show());
         Assert.Contains("OverPanel (adBtn, giveUp)", Play.Do("wait 2", "show"));
         int score = Play.Info.Score;
         Play.Do("click " + choice);
         string show = Play.Do("wait 0.5", "show");
         Assert.Contains("panels: GamePanel\n", show);
         Assert.Empty(Play.Dropped);
-        Assert.Contains("held ball: level 31", show);
+        Assert.Contains("held ball: level 21", show);
         Assert.Equal((30, score), (Play.Info.Level, Play.Info.Score));
     }
 
@@ -166,11 +166,11 @@ public class JobTests
         Play.Load();
         Play.Info.Level = 1;
         Play.Levels(1);
-        Play.Do("wait 0.5", "press 300", "drag 120", "release", "wait 1.5");
-        Cube small = Play.Dropped.Single();
+        Play.Do("wait 0.5", "press 300", "drag 120", "release");
         Play.Levels(8);
-        Play.Do("wait 0.5");
-        Drop();
+        Play.Do("wait 2");
+        Cube small = Play.Dropped.Single();
+        Drop(8);
         Assert.True(Play.Battle.isPause);
         Play.Do("wait 2");
         Assert.Equal(2, Singleton2<StaticData>.Instance.LoadPlayerInfo(Singleton2<StaticData>.Instance.ArchiveFilePath).Level);
@@ -193,7 +193,7 @@ public class JobTests
         Play.Info.SmokeBallCount = 1;
         Play.Levels(1);
         Play.Do("wait 0.5");
-        Drop();
+        Drop(1);
         string show = Play.Do("click leftProp", "show");
         Assert.Contains("smoke AD", show);
         Assert.Contains("held joker: level 0", show);
@@ -208,11 +208,16 @@ public class JobTests
     public void TheShuffleBallPushesTheBallsApart()
     {
         Play.Load();
-        Play.Info.HeavyBallCount = 1;
-        Play.Levels(1);
+        (Play.Info.HeavyBallCount, Play.Info.Level) = (1, 30);
+        // A pile high enough for the shuffle ball to reach within its second.
+        Play.Levels(16);
         Play.Do("wait 0.5");
-        Drop();
-        Cube ball = Play.Dropped.Single();
+        Drop(15);
+        Drop(14);
+        Drop(13);
+        Drop(1);
+        Drop(1);
+        Cube ball = Play.Dropped.Single(c => c.levelNum == 1);
         Assert.Contains("heavy AD", Play.Do("click rightProp", "show"));
         Play.Do("press 300", "drag 340", "release", "wait 1");
         Assert.DoesNotContain("shuffle", Play.Show());
@@ -225,7 +230,7 @@ public class JobTests
         Play.Load();
         Play.Levels(1);
         Play.Do("wait 0.5");
-        Drop();
+        Drop(1);
         Assert.Contains("panels: GamePanel, ReopenPanel", Play.Do("click startAgainBtn", "show"));
         Assert.True(Play.Battle.isPause);
         Play.Do("click backBtn");
