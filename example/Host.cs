@@ -114,6 +114,10 @@ public static class Host
         }
         s.AppendLine("panels: " + panels);
         BattleManager battle = MonoSingleton<BattleManager>.Instance;
+        if (battle.indicate.gameObject.activeInHierarchy)
+        {
+            s.AppendLine(string.Format(CultureInfo.InvariantCulture, "marker at x {0:F2}", battle.indicate.position.x));
+        }
         foreach (Cube cube in UnityEngine.Object.FindObjectsOfType<Cube>())
         {
             string texture = cube.GetComponent<MeshRenderer>().material.mainTexture?.name ?? "no texture";

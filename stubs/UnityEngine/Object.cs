@@ -220,11 +220,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentsInChildren<T>().FirstOrDefault();
@@ -272,11 +267,6 @@ namespace UnityEngine
                 parentTransform = value;
                 value?.children.Add(this);
             }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
         }
 
         public Transform GetChild(int index)

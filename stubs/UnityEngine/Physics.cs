@@ -126,7 +126,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
 
         public Transform transform
@@ -157,7 +156,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        private static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         private const float Touching = 0.01f;
 
@@ -327,7 +326,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, distance = t, collider = c };
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, collider = c };
                 }
             }
             return !(hitInfo.collider is null);
