@@ -226,6 +226,7 @@ namespace UnityEngine
                 body.force = Vector3.zero;
             }
             List<Collider> live = Live();
+            Rigidbody[] bodies = live.Select(c => c.attachedRigidbody).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             var triggers = new List<(Collider, Collider)>();
             for (int pass = 0; pass < 4; pass++)
@@ -236,8 +237,8 @@ namespace UnityEngine
                     {
                         Collider a = live[i];
                         Collider b = live[j];
-                        Rigidbody ra = a.attachedRigidbody;
-                        Rigidbody rb = b.attachedRigidbody;
+                        Rigidbody ra = bodies[i];
+                        Rigidbody rb = bodies[j];
                         if ((ra is null && rb is null) || ReferenceEquals(ra, rb) || !Overlap(a, b, out Vector3 n, out float depth))
                         {
                             continue;
