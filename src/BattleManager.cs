@@ -264,7 +264,7 @@ public class BattleManager : MonoSingleton<BattleManager>
             }
         }
         //射线点的数量
-        rayCount = cube.GetSize() / interval;
+        rayCount = (0.4f + nextLevel * 0.1f) / interval;
         bool isCreate = false;
         for (int i = 0; i < boolList.Count; i++)
         {

@@ -161,7 +161,7 @@ public class Cube : MonoBehaviour
             // partner's own check. On tied speeds only one of the two moves.
             if (cube != null && !isCollision)
             {
-                if (cube.levelNum == levelNum && !cube.isShuffleBall && !cube.isSmokeBall)
+                if (cube.levelNum == levelNum && !cube.isShuffleBall && !cube.isSmokeBall && !isShuffleBall && !isSmokeBall)
                 {
                     // Speed is measured as |x|+|y| of velocity. The faster ball moves onto the
                     // slower one.
@@ -200,6 +200,8 @@ public class Cube : MonoBehaviour
                             // on the list.
                             list[i].rbody.AddExplosionForce(500, transform.position, 2);
                         }
+                        // The recycle set up on release is no longer due.
+                        CancelInvoke("Recycle");
                         Recycle();
                     }
                 }

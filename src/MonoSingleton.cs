@@ -16,7 +16,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
         {
             m_Instance = this as T;
         }
-        else
+        else if (m_Instance != this)
         {
             Destroy(gameObject);
         }

@@ -148,14 +148,20 @@ public class StaticData: Singleton2<StaticData>
         }
 
         string json = sr.ReadToEnd();
-        // An empty file leaves info null, which also leads to a reset.
-        if (json.Length > 0)
-        {
-            info = JsonMapper.ToObject<PlayerInfo>(json);
-        }
-
         sr.Close();
         sr.Dispose();
+        // An empty or unreadable file leaves info null, which also leads to a reset.
+        if (json.Length > 0)
+        {
+            try
+            {
+                info = JsonMapper.ToObject<PlayerInfo>(json);
+            }
+            catch (JsonException)
+            {
+            }
+        }
+
         return info;
     }
 

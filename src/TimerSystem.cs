@@ -68,9 +68,9 @@ public class TimerSystem : MonoSingleton<TimerSystem>
                 if (tempTimeTask.CallCallBack())
                 {
                     tempTidList.Add(tempTimeTask.id);
-                    // After RemoveAt the next task shifts into slot i, so i is stepped back to
-                    // avoid skipping it.
-                    taskTimeList.RemoveAt(i);
+                    // The task leaves slot i (unless its callback already deleted it) and the next
+                    // task shifts into that slot, so i is stepped back to avoid skipping it.
+                    taskTimeList.Remove(tempTimeTask);
                     //list长度变了 下面的任务会向前移动一位 需要减回来
                     i--;
                 }
@@ -95,7 +95,7 @@ public class TimerSystem : MonoSingleton<TimerSystem>
                 if (tempFrameTask.CallCallBack())
                 {
                     tempTidList.Add(tempFrameTask.id);
-                    taskFrameList.RemoveAt(i);
+                    taskFrameList.Remove(tempFrameTask);
                     //list长度变了 下面的任务会向前移动一位 需要减回来
                     i--;
                 }

@@ -336,6 +336,11 @@ namespace UnityEngine
         {
             Player.invokes.Add(new Player.Pending { target = this, method = methodName, due = Time.time + time });
         }
+
+        public void CancelInvoke(string methodName)
+        {
+            Player.invokes.RemoveAll(p => p.target == this && p.method == methodName);
+        }
     }
 
     /// <summary>

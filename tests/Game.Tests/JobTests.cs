@@ -208,7 +208,7 @@ public class JobTests
     public void TheShuffleBallPushesTheBallsApart()
     {
         Play.Load();
-        (Play.Info.HeavyBallCount, Play.Info.Level) = (1, 30);
+        (Play.Info.HeavyBallCount, Play.Info.Level) = (2, 30);
         // A pile high enough for the shuffle ball to reach within its second.
         Play.Levels(16);
         Play.Do("wait 0.5");
@@ -218,10 +218,12 @@ public class JobTests
         Drop(1);
         Drop(1);
         Cube ball = Play.Dropped.Single(c => c.levelNum == 1);
-        Assert.Contains("heavy AD", Play.Do("click rightProp", "show"));
-        Play.Do("press 300", "drag 340", "release", "wait 1");
+        Assert.Contains("heavy X1", Play.Do("click rightProp", "show"));
+        Play.Do("press 300", "drag 340", "release", "wait 0.85");
         Assert.DoesNotContain("shuffle", Play.Show());
         Assert.True(ball.transform.position.x < -0.2f);
+        // A second one taken within the first one's second stays in hand.
+        Assert.Contains("held shuffle ball", Play.Do("click rightProp", "wait 0.5", "show"));
     }
 
     [Fact]

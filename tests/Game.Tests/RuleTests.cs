@@ -97,6 +97,21 @@ public class RuleTests
     }
 
     [Fact]
+    public void ATaskThatDeletesItselfLeavesTheNextOne()
+    {
+        TimerSystem timer = Timer();
+        List<string> runs = new List<string>();
+        int time = 0;
+        int frame = 0;
+        time = timer.AddTimeTask(() => runs.Add("time " + timer.DeleteTimeTask(time)), 0.1f);
+        timer.AddTimeTask(() => runs.Add("next time"), 0.1f);
+        frame = timer.AddFrameTask(() => runs.Add("frame " + timer.DeleteFrameTask(frame)), 2);
+        timer.AddFrameTask(() => runs.Add("next frame"), 2);
+        Play.Do("wait 0.2");
+        Assert.Equal(new[] { "frame True", "next frame", "time True", "next time" }, runs);
+    }
+
+    [Fact]
     public void ThePlayerInfoIsSavedAndLoaded()
     {
         StaticData data = Singleton2<StaticData>.Instance;
