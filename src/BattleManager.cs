@@ -136,11 +136,11 @@ public class BattleManager : MonoSingleton<BattleManager>
         }
         else if (Input.GetMouseButton(0))
         {
-            float frame = Input.mousePosition.x - oldMousePosX;
+            float deltaX = Input.mousePosition.x - oldMousePosX;
             Vector3 ballPos = cube.transform.position;
             // Moves by pointer travel in pixels scaled by frame time and speed. For example, 100
             // px at 0.016 s and speed 0.5 moves 0.8 units.
-            ballPos.x += frame * Time.deltaTime * speed;
+            ballPos.x += deltaX * Time.deltaTime * speed;
             // Keeps the ball within x −1.9 to 1.9 inside the container.
             if (ballPos.x > 1.9f)
             {
@@ -431,7 +431,7 @@ public class BattleManager : MonoSingleton<BattleManager>
     /// <returns></returns>
     public Color GetColor(int level)
     {
-        string[] arg = new string[] {
+        string[] colorCodes = new string[] {
             "#f95d5d",//红
             "#ffaa00",//橙
             "#82d318",//绿
@@ -448,10 +448,10 @@ public class BattleManager : MonoSingleton<BattleManager>
         if (colorList == null)
         {
             colorList = new Color[11];
-            for (int i = 0; i < arg.Length; i++)
+            for (int i = 0; i < colorCodes.Length; i++)
             {
                 Color color = new Color();
-                ColorUtility.TryParseHtmlString(arg[i], out color);
+                ColorUtility.TryParseHtmlString(colorCodes[i], out color);
                 colorList[i] = color;
             }
         }

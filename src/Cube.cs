@@ -261,7 +261,7 @@ public class Cube : MonoBehaviour
 
     public void Upgrade()
     {
-        MonoSingleton<BattleManager>.Instance.PlaySoundEffect(SoundType.Guse);
+        MonoSingleton<BattleManager>.Instance.PlaySoundEffect(SoundType.Merge);
 
         GameObject go = MonoSingleton<ObjectPool>.Instance.Spawn("Explode");
         go.transform.position = transform.position;

@@ -25,11 +25,11 @@ public class CubeManager : Singleton2<CubeManager>
     /// <summary>
     /// Duplicates are refused so a pooled ball spawned again is not counted twice.
     /// </summary>
-    public void AddCube(Cube enemy)
+    public void AddCube(Cube cube)
     {
-        if (!cubeList.Contains(enemy))
+        if (!cubeList.Contains(cube))
         {
-            cubeList.Add(enemy);
+            cubeList.Add(cube);
         }
         else
         {
@@ -37,11 +37,11 @@ public class CubeManager : Singleton2<CubeManager>
         }
     }
 
-    public void RemoveCube(Cube enemy)
+    public void RemoveCube(Cube cube)
     {
-        if (cubeList.Contains(enemy))
+        if (cubeList.Contains(cube))
         {
-            cubeList.Remove(enemy);
+            cubeList.Remove(cube);
         }
         else
         {
@@ -56,15 +56,15 @@ public class CubeManager : Singleton2<CubeManager>
     /// <returns></returns>
     public List<Cube> GetCubeInLevelList(int level)
     {
-        List<Cube> List = new List<Cube>();
+        List<Cube> list = new List<Cube>();
         for (int i = 0; i < cubeList.Count; i++)
         {
             if (cubeList[i].levelNum <= level)
             {
-                List.Add(cubeList[i]);
+                list.Add(cubeList[i]);
             }
         }
-        return List;
+        return list;
     }
 
     /// <summary>

@@ -4,5 +4,5 @@
 public enum SoundType
 {
     Crash = 0,
-    Guse = 2
+    Merge = 2
 }

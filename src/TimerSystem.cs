@@ -371,14 +371,14 @@ public class TimerSystem : MonoSingleton<TimerSystem>
     }
     #region tid回收系统  int值类型使用完了回收利用
     //获取下一个可用tid
-    private static readonly string obj = "lock";
+    private static readonly string tidLock = "lock";
     /// <summary>
     /// Counts up from the last id and returns the first one not in tidList. The first call returns
     /// 1.
     /// </summary>
     private int GetTid()
     {
-        lock (obj)
+        lock (tidLock)
         {
             //tid只要对比完 tid可用就退出循环，返回出去使用
             tid++;
