@@ -198,9 +198,8 @@ public class BattleManager : MonoSingleton<BattleManager>
         // computed but not used yet.
         Vector3 direction = -cube.transform.up;
         Ray ray = new Ray(cube.transform.position, direction);
-        RaycastHit info = new RaycastHit();
         int mask = LayerMask.GetMask(ballLayer);
-        Physics.Raycast(ray, out info, 10, mask);
+        Physics.Raycast(ray, out RaycastHit info, 10, mask);
         Vector3 originalPoint = cube.transform.position + direction;
         Vector3 newPoint = originalPoint;
         if (info.transform != null)
@@ -232,18 +231,17 @@ public class BattleManager : MonoSingleton<BattleManager>
             root = root + new Vector3(interval, 0, 0);
             Vector3 direction = Vector3.down * 10;
             Ray ray = new Ray(root, direction);
-            RaycastHit info = new RaycastHit();
             int mask = LayerMask.GetMask(ballLayer);
             // The ray length is 10 + height while the origin sits height / 2 above the floor. A
             // ray that hits nothing ends 10 below, which still counts as free.
-            Physics.Raycast(ray, out info, 10 + height, mask);
+            Physics.Raycast(ray, out RaycastHit info, 10 + height, mask);
 
             Vector3 newPoint = root + direction;
             bool Same = false;
             if (info.transform != null)
             {
                 newPoint = info.point;
-                Cube c = info.transform.gameObject.GetComponent<Cube>();
+                Cube c = info.transform.GetComponent<Cube>();
                 if (c != null && c.levelNum == nextLevel)
                 {
                     // A ball of the same level counts as room, because the new ball would merge
@@ -391,27 +389,23 @@ public class BattleManager : MonoSingleton<BattleManager>
         if (textureList == null)
         {
             textureList = new List<Texture>();
-            int count = 0;
             int temp = 2;
             for (int i = 0; i <= 11; i++)
             {
                 textureList.Add(Resources.Load<Texture>("Textures/ballNum/ball_" + temp + "_color"));
                 temp *= 2;
-                count++;
             }
             temp = 8;
             for (int i = 0; i <= 9; i++)
             {
                 textureList.Add(Resources.Load<Texture>("Textures/ballNum/ball_" + temp + "K_color"));
                 temp *= 2;
-                count++;
             }
             temp = 8;
             for (int i = 0; i <= 9; i++)
             {
                 textureList.Add(Resources.Load<Texture>("Textures/ballNum/ball_" + temp + "M_color"));
                 temp *= 2;
-                count++;
             }
         }
         // Textures cover 12 powers of two from 2 up, then 10 "K" steps from 8K, then 10 "M" steps
@@ -447,17 +441,16 @@ public class BattleManager : MonoSingleton<BattleManager>
 
         if (colorList == null)
         {
-            colorList = new Color[11];
+            colorList = new Color[colorCodes.Length];
             for (int i = 0; i < colorCodes.Length; i++)
             {
-                Color color = new Color();
-                ColorUtility.TryParseHtmlString(colorCodes[i], out color);
+                ColorUtility.TryParseHtmlString(colorCodes[i], out Color color);
                 colorList[i] = color;
             }
         }
         level--;
         // Colours repeat every 11 levels. For example, level 12 uses the same colour as level 1.
-        level = level % 11;
+        level = level % colorList.Length;
         if (level <= colorList.Length)
         {
             return colorList[level];

@@ -76,7 +76,7 @@ public class Cube : MonoBehaviour
     {
         isSmokeBall = true;
         isCollision = false;
-        transform.localScale = new Vector3(1, 1, 1);
+        transform.localScale = Vector3.one;
         transform.localRotation = Quaternion.identity;
     }
 
@@ -90,7 +90,7 @@ public class Cube : MonoBehaviour
         CloseRigidbody();
         transform.localRotation = Quaternion.identity;
         // Scale starts at zero so SetSize grows the ball in from nothing.
-        transform.localScale = new Vector3(0, 0, 0);
+        transform.localScale = Vector3.zero;
         SetLevel(level);
     }
     public void SetLevel(int level)
@@ -110,7 +110,7 @@ public class Cube : MonoBehaviour
             .Append(transform.DOScale(new Vector3(size * 1.5f, size * 1.5f, size * 1.5f), 0.15f))
             .Append(transform.DOScale(new Vector3(size * 0.8f, size * 0.8f, size * 0.8f), 0.15f))
             .Append(transform.DOScale(new Vector3(size * 1.2f, size * 1.2f, size * 1.2f), 0.1f))
-            .Append(transform.DOScale(new Vector3(size * 1f, size * 1f, size * 1f), 0.1f));
+            .Append(transform.DOScale(new Vector3(size, size, size), 0.1f));
     }
 
     public float GetSize()
@@ -228,18 +228,18 @@ public class Cube : MonoBehaviour
         // targetCube, which must already be set.
         if (!isSmokeBall)
         {
-            transform.DOMove(target.transform.position, 0.5f).OnComplete(Recycle);
+            transform.DOMove(target.position, 0.5f).OnComplete(Recycle);
         }
         else
         {
-            transform.DOMove(target.transform.position, 0.5f).OnComplete(() =>
+            transform.DOMove(target.position, 0.5f).OnComplete(() =>
             {
                 targetCube.Upgrade();
                 Recycle();
             });
         }
 
-        transform.DOScale(new Vector3(target.localScale.x, target.localScale.y, target.localScale.z), 0.5f);
+        transform.DOScale(target.localScale, 0.5f);
         transform.DOBlendableRotateBy(new Vector3(0, 720, 0), 0.5f, RotateMode.WorldAxisAdd);
     }
 

@@ -88,7 +88,7 @@ public class GamePanel : MonoBehaviour
 
         int max = Singleton2<StaticData>.Instance.GetScore(playerInfo.Grade);
         // Grade progress as a fraction. For example, 3 of 10 experience fills 0.3 of the bar.
-        progressBar.fillAmount = (float)playerInfo.Exp / (float)max;
+        progressBar.fillAmount = (float)playerInfo.Exp / max;
 
         gold.text = playerInfo.Gold.ToString();
 

@@ -57,7 +57,7 @@ public class Planks : MonoBehaviour
         // isOpen allows only one opening per level. SetLevel resets it.
         if (isOpen) return;
 
-        if (collision.transform.gameObject.tag == "Cube")
+        if (collision.gameObject.tag == "Cube")
         {
             Cube cube = collision.transform.GetComponent<Cube>();
             if (cube != null)

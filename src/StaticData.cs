@@ -66,9 +66,8 @@ public class StaticData: Singleton2<StaticData>
     //加载资源
     public void LoadInfo()
     {
-        LevelInfo[] list;
         // Loads the table from the "Config/LevelInfo" resource as a JSON array.
-        list = LoadInfo<LevelInfo>(ConfigPath, typeof(LevelInfo).ToString());
+        LevelInfo[] list = LoadInfo<LevelInfo>(ConfigPath, typeof(LevelInfo).ToString());
         for (int i = 0; i < list.Length; i++)
         {
             // Dictionary.Add throws if two entries have the same ID.
@@ -85,13 +84,10 @@ public class StaticData: Singleton2<StaticData>
     /// <returns></returns>
     public T[] LoadInfo<T>(string path, string name)
     {
-        TextAsset text = null;
-
-        text = Resources.Load(path + name) as TextAsset;
+        TextAsset text = Resources.Load(path + name) as TextAsset;
         if (text != null)
         {
-            T[] infoArray = JsonMapper.ToObject<T[]>(text.text);
-            return infoArray;
+            return JsonMapper.ToObject<T[]>(text.text);
         }
         return null;
     }

@@ -61,7 +61,7 @@ public class TimerSystem : MonoSingleton<TimerSystem>
             tempTimeTask = taskTimeList[i];
             // Both sides are in milliseconds. Realtime ignores Time.timeScale; Time.time stops
             // when timeScale is 0.
-            if ((tempTimeTask.isRealtime == true ? Time.realtimeSinceStartup : Time.time) * 1000 >= tempTimeTask.destTime)
+            if ((tempTimeTask.isRealtime ? Time.realtimeSinceStartup : Time.time) * 1000 >= tempTimeTask.destTime)
             {
                 // A repeating task stays in the list with its due time moved on. Only finished
                 // tasks are removed.
@@ -138,7 +138,6 @@ public class TimerSystem : MonoSingleton<TimerSystem>
         tempTaskTimeList.Add(task);
         return tid;
     }
-    private int id;
     /// <summary>
     /// 修改任务
     /// </summary>
@@ -400,7 +399,7 @@ public class TimerSystem : MonoSingleton<TimerSystem>
                         break;
                     }
                 }
-                if (isUse == false)
+                if (!isUse)
                 {
                     break;
                 }
